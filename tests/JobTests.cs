@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>One test a job of design.md, each through the built program in its own process.</summary>
@@ -36,7 +37,7 @@ public class JobTests
         Assert.Contains("Time \"1:29\"", playing);
         var later = game.TapUntil(s => s.Contains("sound: yehaw"));
         Assert.Contains("Time \"0:59\"", later);
-        Assert.InRange(Session.Score(later) - Session.Score(playing), 295, 305 + 100 * Regex("sound: goldPick", later));
+        Assert.InRange(Session.Score(later) - Session.Score(playing), 295, 305 + 100 * Count("sound: goldPick", later));
         Assert.NotEqual(Ride(playing), Ride(later));
         Assert.NotEqual(Offset(playing), Offset(later));
     }
@@ -69,7 +70,7 @@ public class JobTests
         game.Send("wait 6");
         var before = game.TapUntil(s => s.Contains("Gold(Clone)"), most: 45);
         var after = game.Send("tap Nugget") + game.Send("wait 0.2");
-        int picked = Regex("sound: goldPick", after);
+        int picked = Count("sound: goldPick", after);
         Assert.True(picked > 0);
         float expected = Session.Score(before) + 100 * picked + 10 * (Session.Time(after) - Session.Time(before));
         Assert.InRange(Session.Score(after), expected - 2, expected + 2);
@@ -180,7 +181,7 @@ public class JobTests
         Assert.Contains("  Start\n", game.Send("wait 0.2"));
     }
 
-    static string Ride(string screens) => System.Text.RegularExpressions.Regex.Matches(screens, "ride [^\\n]*")[^1].Value;
-    static string Offset(string screens) => System.Text.RegularExpressions.Regex.Matches(screens, "Background offset [^\\n]*")[^1].Value;
-    static int Regex(string pattern, string text) => System.Text.RegularExpressions.Regex.Matches(text, pattern).Count;
+    static string Ride(string screens) => Regex.Matches(screens, "ride [^\\n]*")[^1].Value;
+    static string Offset(string screens) => Regex.Matches(screens, "Background offset [^\\n]*")[^1].Value;
+    static int Count(string pattern, string text) => Regex.Matches(text, pattern).Count;
 }
