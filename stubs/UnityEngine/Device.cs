@@ -99,14 +99,16 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Keys[key] = value;
-            File.WriteAllText(FileName, JsonSerializer.Serialize(keys));
+            Save();
         }
 
         public static void DeleteKey(string key)
         {
             Keys.Remove(key);
-            File.WriteAllText(FileName, JsonSerializer.Serialize(keys));
+            Save();
         }
+
+        static void Save() => File.WriteAllText(FileName, JsonSerializer.Serialize(keys));
     }
 
     /// <summary>
