@@ -64,7 +64,7 @@ public class AdIcon : MonoBehaviour
                 File.Delete(fileName);
             }
 
-            WWW www = new WWW("http://mivalix.com/iconad.aspx?app=" + appName);
+            WWW www = new WWW("https://mivalix.com/iconad.aspx?app=" + appName);
             yield return www;
             if (www.error == null)
             {

@@ -79,7 +79,7 @@ public class AdsManager
         platform = "android";
         string appName = "rodeo";
 		
-        WWW www = new WWW("http://mivalix.com/adconfig.aspx?app="+appName+"&platform="+platform);
+        WWW www = new WWW("https://mivalix.com/adconfig.aspx?app="+appName+"&platform="+platform);
         yield return www;
 
         if (www.error == null)
@@ -226,7 +226,7 @@ public class AdsManager
                 attr = dox.DocumentElement.Attributes["Enabled"];
                 if (attr != null)
                 {
-                    if (attr.Value == "False")
+                    if (attr.Value.ToLower() == "false")
                     {
                         adsActive = false;
                     }
@@ -237,7 +237,7 @@ public class AdsManager
                     attr = dox.DocumentElement.Attributes["InGameBanner"];
                     if (attr != null)
                     {
-                        if (attr.Value == "True")
+                        if (attr.Value.ToLower() == "true")
                         {
                             inGameBanner = true;
                         }
@@ -245,17 +245,17 @@ public class AdsManager
                     attr = dox.DocumentElement.Attributes["Delay"];
                     if (attr != null)
                     {
-                        skipDelay = float.Parse(attr.Value);
+                        skipDelay = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     attr = dox.DocumentElement.Attributes["InterstitialDelay"];
                     if (attr != null)
                     {
-                        interstitialDelay = float.Parse(attr.Value);
+                        interstitialDelay = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     attr = dox.DocumentElement.Attributes["InterstitialSpan"];
                     if (attr != null)
                     {
-                        interstitialSpan = float.Parse(attr.Value);
+                        interstitialSpan = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     attr = dox.DocumentElement.Attributes["RoomPlayers"];
                     if (attr != null)
@@ -266,7 +266,7 @@ public class AdsManager
                     for (int i = 0; i < dox.DocumentElement.ChildNodes.Count; i++)
                     {
                         XmlNode node = dox.DocumentElement.ChildNodes[i];
-                        if (!node.Name.StartsWith("_"))
+                        if (node.NodeType == XmlNodeType.Element && !node.Name.StartsWith("_"))
                         {
                             string publisherId = node.Attributes["Pubid"].Value;
                             string signature = null;
@@ -322,6 +322,8 @@ public class AdsManager
             }
             catch
             {
+                adHash = null;
+                Manager.me.ConfigRead();
             }
         }
         else
@@ -490,7 +492,7 @@ public class AdsManager
 
             if (adsActive && adHash != null && !alreadyLoading)
             {
-                ArrayList clonath = (ArrayList)((ArrayList)adHash[type]).Clone();
+                ArrayList clonath = adHash[type] == null ? null : (ArrayList)((ArrayList)adHash[type]).Clone();
                 ArrayList thisSlot = (ArrayList)adSlots[(int)type];
                 thisSlot.Clear();
                 int maxTries = 100;

@@ -388,6 +388,8 @@ public class Manager : MonoBehaviour {
                 case "Continue":
                     GameState = 2;
                     // level was already raised in ShowGameOver when the level was won.
+                    totalScore = cumScore;
+                    totalGolds = 0;
                     gameSpeed = 0.4f + level * 0.15f;
                     startUpon = Time.time;
                     gameOver = false;

@@ -43,12 +43,12 @@ public class AdTests
     [Theory]
     [InlineData("<Ads Enabled=\"False\"><Admob Pubid=\"p\" Currency=\"b,i\" Banner=\"100\" Interstitial=\"100\" /></Ads>")]
     [InlineData("no config here")]
-    public void Disabled_or_broken_config_shows_no_ads_and_music_still_plays(string config)
+    public void Disabled_or_broken_config_shows_no_ads_and_music_starts_at_once(string config)
     {
         using var game = new Session(www: Server(config));
+        Assert.Contains("sound: MusicL", game.Send("wait 1"));
         var screens = game.StartGame() + game.Send("wait 30");
         Assert.DoesNotContain("ad:", screens);
-        Assert.Contains("sound: MusicL", screens);
         Assert.Equal("", game.Close());
     }
 

@@ -92,6 +92,7 @@ public class JobTests
         Assert.Equal(Session.Score(won), int.Parse(saved["TotalScore"]));
         game.Send("click NextLevel");
         Assert.Contains("Level \"2\"", game.Send("wait 3"));
+        Assert.InRange(Session.Score(game.Send("wait 4")), Session.Score(won), Session.Score(won) + 16);
     }
 
     [Fact]

@@ -172,4 +172,22 @@ public class RuleTests
         manager.ButtonCommand("Continue");
         Assert.Equal(0.4f + 4 * 0.15f, Manager.gameSpeed, 4);
     }
+
+    [Fact]
+    public void Ad_config_decimals_read_the_same_in_a_comma_locale()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("game").FullName);
+        Manager.me = Program.Build();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            AdsManager.ParseConfig("<Ads InterstitialSpan=\"1.5\" />");
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(1.5f, AdsManager.interstitialSpan);
+    }
 }

@@ -112,7 +112,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Reads WWW_ROOT/PATH for http://HOST/PATH?QUERY at once; when WWW_ROOT is unset or the file is
+    /// Reads WWW_ROOT/PATH for https://HOST/PATH?QUERY at once; when WWW_ROOT is unset or the file is
     /// missing, error is set as for a failed download.
     /// </summary>
     public class WWW : IDisposable
