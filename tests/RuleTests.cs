@@ -176,7 +176,6 @@ public class RuleTests
     [Fact]
     public void Ad_config_decimals_read_the_same_in_a_comma_locale()
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("game").FullName);
         Manager.me = Program.Build();
         var culture = System.Globalization.CultureInfo.CurrentCulture;
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
