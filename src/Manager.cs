@@ -97,7 +97,7 @@ public class Manager : MonoBehaviour {
 
         // Ratio offset against a 16:9 portrait screen (0.5625); on 16:9 it is 0, on taller screens
         // the side buttons move by the difference times 5.
-        float difX =  ( ( (float) Screen.height / (float) Screen.width ) - 0.5625f ) * 5.0f;
+        float difX =  ( ( (float) Screen.height / Screen.width ) - 0.5625f ) * 5.0f;
 
         joystick.transform.FindChild( "LeftJoyPad" ).Translate( difX, 0.0f, 0.0f, Space.Self );
         joystick.transform.FindChild( "RightJoyPad" ).Translate( -difX, 0.0f, 0.0f, Space.Self );
@@ -148,17 +148,17 @@ public class Manager : MonoBehaviour {
             lastTimeUpdate = Time.time + 0.1f;
 
             // Seconds left of the 90-second level; after 75.4 s played it shows 1:14.
-            int test = (int) ( 90.0f - ( Time.time - gameStarted ) );
-            int minutes = test / 60;
-            int seconds = test % 60;
+            int secondsLeft = (int) ( 90.0f - ( Time.time - gameStarted ) );
+            int minutes = secondsLeft / 60;
+            int seconds = secondsLeft % 60;
 
             timeText.text = minutes + ":" + ( ( seconds < 10 ) ? "0" : string.Empty ) + seconds;
             // Score is the carried-over total plus 10 per second survived plus 100 per gold.
             cumScore = totalScore + (int) ( ( Time.time - gameStarted ) * 10.0f ) + totalGolds * 100;
             scoreText.text =  cumScore.ToString();
 
-            // Truncation to int makes test reach 0 in the final second, which wins the level.
-            if ( test == 0 ){
+            // Truncation to int makes secondsLeft reach 0 in the final second, which wins the level.
+            if ( secondsLeft == 0 ){
                 GameOver( true );
             }
         }
@@ -499,14 +499,12 @@ public class Manager : MonoBehaviour {
         // Stick 1 tilts the ride on pitch and roll, stick 2 turns its yaw and the head's pitch.
         switch ( joyId ){
             case 1:
-                Vector3 firstViewAngle = turn.toAngle.eulerAngles;
-                turn.toAngle = Quaternion.Euler( y * 20.0f, firstViewAngle.y, -x * 30.0f );
+                Vector3 turnAngles = turn.toAngle.eulerAngles;
+                turn.toAngle = Quaternion.Euler( y * 20.0f, turnAngles.y, -x * 30.0f );
                 break;
             case 2:
-                firstViewAngle = turn.toAngle.eulerAngles;
-                turn.toAngle = Quaternion.Euler( firstViewAngle.x, x * 60.0f, firstViewAngle.z );
-
-                firstViewAngle = head.toAngle.eulerAngles;
+                turnAngles = turn.toAngle.eulerAngles;
+                turn.toAngle = Quaternion.Euler( turnAngles.x, x * 60.0f, turnAngles.z );
 
                 head.toAngle = Quaternion.Euler( y * 30.0f, 0.0f, 0.0f );
                 break;
