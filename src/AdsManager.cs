@@ -75,8 +75,7 @@ public class AdsManager
 
     static IEnumerator DownloadConfig()
     {
-        string platform = string.Empty;
-        platform = "android";
+        string platform = "android";
         string appName = "rodeo";
 		
         WWW www = new WWW("https://mivalix.com/adconfig.aspx?app="+appName+"&platform="+platform);
@@ -159,7 +158,7 @@ public class AdsManager
                                                 currentSlot["reqOn"] = reqAt;
                                                 lastRequest[i] = Mathf.Max(lastRequest[i], reqAt);
                                                 adReqSlots[currentNetwork + "_" + (AdTypes)i] = null;
-                                                BannerPosition bPosition = (BannerPosition)(int)currentSlot["position"];
+                                                BannerPosition bPosition = (BannerPosition)currentSlot["position"];
                                                 AdNetworkAction((AdTypes)i, currentNetwork, AdAction.REUQEST, bPosition);
                                             }
                                         }
@@ -209,21 +208,21 @@ public class AdsManager
                 hasMoreGames = false;
                 inGameBanner = false;
                 string[] adTypeNames = new string[] { "Banner", "Interstitial", "Offerwall", "Moregames" };
-                XmlDocument dox = new XmlDocument();
-                dox.XmlResolver = null;
-                dox.LoadXml(data);
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.LoadXml(data);
 
                 adHash = new Hashtable();
                 adsActive = true;
                 XmlAttribute attr;
 
-                for (int i = 0; i < dox.DocumentElement.Attributes.Count; i++)
+                for (int i = 0; i < doc.DocumentElement.Attributes.Count; i++)
                 {
-                    attr = dox.DocumentElement.Attributes[i];
-                    adParams[attr.Name] = attr.Value.ToLower() == "true" ? true : false;
+                    attr = doc.DocumentElement.Attributes[i];
+                    adParams[attr.Name] = attr.Value.ToLower() == "true";
                 }
 
-                attr = dox.DocumentElement.Attributes["Enabled"];
+                attr = doc.DocumentElement.Attributes["Enabled"];
                 if (attr != null)
                 {
                     if (attr.Value.ToLower() == "false")
@@ -234,7 +233,7 @@ public class AdsManager
 
                 if (adsActive)
                 {
-                    attr = dox.DocumentElement.Attributes["InGameBanner"];
+                    attr = doc.DocumentElement.Attributes["InGameBanner"];
                     if (attr != null)
                     {
                         if (attr.Value.ToLower() == "true")
@@ -242,30 +241,30 @@ public class AdsManager
                             inGameBanner = true;
                         }
                     }
-                    attr = dox.DocumentElement.Attributes["Delay"];
+                    attr = doc.DocumentElement.Attributes["Delay"];
                     if (attr != null)
                     {
                         skipDelay = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    attr = dox.DocumentElement.Attributes["InterstitialDelay"];
+                    attr = doc.DocumentElement.Attributes["InterstitialDelay"];
                     if (attr != null)
                     {
                         interstitialDelay = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    attr = dox.DocumentElement.Attributes["InterstitialSpan"];
+                    attr = doc.DocumentElement.Attributes["InterstitialSpan"];
                     if (attr != null)
                     {
                         interstitialSpan = float.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    attr = dox.DocumentElement.Attributes["RoomPlayers"];
+                    attr = doc.DocumentElement.Attributes["RoomPlayers"];
                     if (attr != null)
                     {
                         roomPlayers = int.Parse(attr.Value);
                     }
 
-                    for (int i = 0; i < dox.DocumentElement.ChildNodes.Count; i++)
+                    for (int i = 0; i < doc.DocumentElement.ChildNodes.Count; i++)
                     {
-                        XmlNode node = dox.DocumentElement.ChildNodes[i];
+                        XmlNode node = doc.DocumentElement.ChildNodes[i];
                         if (node.NodeType == XmlNodeType.Element && !node.Name.StartsWith("_"))
                         {
                             string publisherId = node.Attributes["Pubid"].Value;
@@ -281,7 +280,7 @@ public class AdsManager
                             {
                                 currencyHash[node.Name] = attr.Value;
                             }
-                            int adTypesCount = 0;
+                            int totalPercentage = 0;
                             for (int ti = 0; ti < adTypeNames.Length; ti++)
                             {
                                 string adTypeName = adTypeNames[ti];
@@ -294,14 +293,14 @@ public class AdsManager
                                         alNetwork = new ArrayList();
                                         adHash[GetAdType(attr.Name)] = alNetwork;
                                     }
-                                    int adType = int.Parse(attr.Value);
-                                    if (adType > 0)
+                                    int percentage = int.Parse(attr.Value);
+                                    if (percentage > 0)
                                     {
-                                        adTypesCount += adType;
-                                        Hashtable networks = new Hashtable();
-                                        networks["percentage"] = adType;
-                                        networks["network"] = node.Name;
-                                        alNetwork.Add(networks);
+                                        totalPercentage += percentage;
+                                        Hashtable entry = new Hashtable();
+                                        entry["percentage"] = percentage;
+                                        entry["network"] = node.Name;
+                                        alNetwork.Add(entry);
 
                                         if (ti == 3)
                                         {
@@ -311,7 +310,7 @@ public class AdsManager
                                     
                                 }
                             }
-                            if (adTypesCount > 0)
+                            if (totalPercentage > 0)
                             {
                                 InitNetwork(node.Name, publisherId, signature);
                             }
@@ -492,39 +491,39 @@ public class AdsManager
 
             if (adsActive && adHash != null && !alreadyLoading)
             {
-                ArrayList clonath = adHash[type] == null ? null : (ArrayList)((ArrayList)adHash[type]).Clone();
+                ArrayList candidates = adHash[type] == null ? null : (ArrayList)((ArrayList)adHash[type]).Clone();
                 ArrayList thisSlot = (ArrayList)adSlots[(int)type];
                 thisSlot.Clear();
-                int maxTries = 100;
+                int percentageLeft = 100;
                 int curTry = 0;
-                if (clonath != null)
+                if (candidates != null)
                 {
-                    while (clonath.Count > 0 && curTry<10)
+                    while (candidates.Count > 0 && curTry<10)
                     {
-                        int rnd = Random.Range(0, maxTries);
-                        int ti = 0;
-                        for (int i = 0; i < clonath.Count; i++)
+                        int rnd = Random.Range(0, percentageLeft);
+                        int rangeStart = 0;
+                        for (int i = 0; i < candidates.Count; i++)
                         {
-                            Hashtable temp = (Hashtable)clonath[i];
-                            int p = (int)temp["percentage"];
+                            Hashtable candidate = (Hashtable)candidates[i];
+                            int p = (int)candidate["percentage"];
                             int pb = p;
-                            if(i==clonath.Count-1 && p>0){
-                                p = 100-ti;
+                            if(i==candidates.Count-1 && p>0){
+                                p = 100-rangeStart;
                             }
-                            if (rnd >= ti && rnd < (ti + p))
+                            if (rnd >= rangeStart && rnd < (rangeStart + p))
                             {
-                                string network = (string)temp["network"];
+                                string network = (string)candidate["network"];
                                 Hashtable slot = new Hashtable();
                                 slot["network"] = network;
                                 slot["position"] = position;
-                                slot["reqOn"] = (float)0f;
-                                slot["recOn"] = (float)0f;
+                                slot["reqOn"] = 0f;
+                                slot["recOn"] = 0f;
                                 thisSlot.Add(slot);
-                                clonath.RemoveAt(i);
-                                maxTries -= pb;
+                                candidates.RemoveAt(i);
+                                percentageLeft -= pb;
                                 break;
                             }
-                            ti += pb;
+                            rangeStart += pb;
                         }
                         curTry++;
                     }
@@ -554,13 +553,13 @@ public class AdsManager
             switch (network)
             {
                 case "Admob":
-                    string[] currencies = ((string)currencyHash[network]).Split(new string[] { "," }, System.StringSplitOptions.None);
+                    string[] unitIds = ((string)currencyHash[network]).Split(new string[] { "," }, System.StringSplitOptions.None);
                     if (type == AdTypes.BANNER)
                     {
                         switch (action)
                         {
                             case AdAction.REUQEST:
-                                AdMob.createBanner(currencies[0], currencies[0], AdMobBanner.SmartBannerPortrait, position == BannerPosition.BOTTOM ? AdMobLocation.BottomCenter : AdMobLocation.TopCenter);
+                                AdMob.createBanner(unitIds[0], unitIds[0], AdMobBanner.SmartBannerPortrait, position == BannerPosition.BOTTOM ? AdMobLocation.BottomCenter : AdMobLocation.TopCenter);
                                 break;
                             case AdAction.ISADAVAILABLE:
                                 returnValue = (adReqSlots[network + "_" + type] != null);
@@ -582,7 +581,7 @@ public class AdsManager
                         switch (action)
                         {
                             case AdAction.REUQEST:
-                                AdMob.requestInterstital(currencies[1], currencies[1]);
+                                AdMob.requestInterstital(unitIds[1], unitIds[1]);
                                 break;
                             case AdAction.ISADAVAILABLE:
                                 returnValue = (adReqSlots[network + "_" + type] != null);
@@ -628,8 +627,8 @@ public class AdsManager
 
     public static void CreateBanner()
     {
-		string[] currencies = ((string)currencyHash["Admob"]).Split(new string[] { "," }, System.StringSplitOptions.None);
-		AdMob.createBanner(currencies[0], currencies[0], AdMobBanner.SmartBannerPortrait, AdMobLocation.BottomCenter);
+		string[] unitIds = ((string)currencyHash["Admob"]).Split(new string[] { "," }, System.StringSplitOptions.None);
+		AdMob.createBanner(unitIds[0], unitIds[0], AdMobBanner.SmartBannerPortrait, AdMobLocation.BottomCenter);
 	}
 	
 	
