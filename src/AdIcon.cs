@@ -69,12 +69,12 @@ public class AdIcon : MonoBehaviour
             if (www.error == null)
             {
                 string data = www.text;
-                XmlDocument dox = new XmlDocument();
-                dox.XmlResolver = null;
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
                 bool isOk = false;
                 try
                 {
-                    dox.LoadXml(data);
+                    doc.LoadXml(data);
                     isOk = true;
                 }
                 catch
@@ -83,11 +83,10 @@ public class AdIcon : MonoBehaviour
                 }
                 if (isOk)
                 {
-                    string icon  = dox.DocumentElement.Attributes["icon"].Value;
-                    string name = dox.DocumentElement.Attributes["name"].Value;
-                    string url = string.Empty;
+                    string icon  = doc.DocumentElement.Attributes["icon"].Value;
+                    string name = doc.DocumentElement.Attributes["name"].Value;
                     PlayerPrefs.SetString("IconAdText_" + appName, name);
-                    url = dox.DocumentElement.Attributes["android_url"].Value;
+                    string url = doc.DocumentElement.Attributes["android_url"].Value;
                     urlGo = url;
                     PlayerPrefs.SetString("IconAdUrl_" + appName, url);
                     www.Dispose();

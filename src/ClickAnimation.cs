@@ -10,7 +10,7 @@ public class ClickAnimation : MonoBehaviour {
     [HideInInspector]
     public Vector3 actualScale;
     private Vector3 colliderScale;
-    private BoxCollider collidr;
+    private BoxCollider boxCollider;
 
     private RaycastHit hit;
     private Ray ray;
@@ -27,11 +27,11 @@ public class ClickAnimation : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        collidr = transform.GetComponent<BoxCollider>();
+        boxCollider = transform.GetComponent<BoxCollider>();
 
         actualScale = transform.localScale;
-        if ( collidr != null ){
-            colliderScale = collidr.size;
+        if ( boxCollider != null ){
+            colliderScale = boxCollider.size;
         }
 	}
 	
@@ -72,10 +72,10 @@ public class ClickAnimation : MonoBehaviour {
                 // at 0.9.
                 scale = Mathf.Max( toScale - 0.1f, scale * 0.95f );
                 transform.localScale = actualScale * scale;
-                if ( collidr != null && scale > 0.0f && resizeCollider ){
+                if ( boxCollider != null && scale > 0.0f && resizeCollider ){
                     // Dividing the collider size by scale keeps the clickable area constant in
                     // world size while the mesh shrinks; the scale > 0 test guards the division.
-                    collidr.size = colliderScale / scale;
+                    boxCollider.size = colliderScale / scale;
                 }
             }
 
@@ -86,8 +86,8 @@ public class ClickAnimation : MonoBehaviour {
                     scale = toScale;
                 }
                 transform.localScale = actualScale * scale;
-                if ( collidr != null && scale > 0.0f && resizeCollider ){
-                    collidr.size = colliderScale / scale;
+                if ( boxCollider != null && scale > 0.0f && resizeCollider ){
+                    boxCollider.size = colliderScale / scale;
                 }
             }
 
@@ -97,8 +97,8 @@ public class ClickAnimation : MonoBehaviour {
                     scale = toScale;
                 }
                 transform.localScale = actualScale * scale;
-                if ( collidr != null && scale > 0.0f && resizeCollider ){
-                    collidr.size = colliderScale / scale;
+                if ( boxCollider != null && scale > 0.0f && resizeCollider ){
+                    boxCollider.size = colliderScale / scale;
                 }
             }
 

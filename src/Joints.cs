@@ -14,7 +14,7 @@ public class Joints : MonoBehaviour {
 
     private Transform t;
     private Transform ring;
-    private Material color;
+    private Material material;
 
     private SpringJoint joint;
 
@@ -27,7 +27,7 @@ public class Joints : MonoBehaviour {
         t = transform;
         ring = t.GetChild( 0 );
         scale = ring.localScale;
-        color = renderer.material;
+        material = renderer.material;
         joint = t.parent.GetComponent<SpringJoint>();
 
     }
@@ -54,9 +54,9 @@ public class Joints : MonoBehaviour {
         ring.localScale = scale * ( 1.0f + 0.2f * Mathf.Sin( Time.time * speed * 4.0f ) );
 
         if ( energy > 0.5f ){
-            color.color = Color.Lerp( Color.yellow, Color.green, ( energy - 0.5f ) * 2.0f );
+            material.color = Color.Lerp( Color.yellow, Color.green, ( energy - 0.5f ) * 2.0f );
         }else {
-            color.color = Color.Lerp( Color.red, Color.yellow, ( energy ) * 2.0f );
+            material.color = Color.Lerp( Color.red, Color.yellow, ( energy ) * 2.0f );
         }
 
         // Clamping makes an exact zero reachable, and the parent is disabled here, so this block
