@@ -13,7 +13,7 @@ public class HeadTurn : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         if ( automatic ){
-            toAngle = Quaternion.Euler( 20.0f * Mathf.Sin( (float) System.Math.PI * Mathf.Cos( Time.time * 4.5f ) / 2.0f * 0.631f ) + strokeAmount * Mathf.Sin( Time.time * 39.0f ) % 360, 0.0f, 0.0f );
+            toAngle = Quaternion.Euler( 20.0f * Mathf.Sin( Mathf.PI * Mathf.Cos( Time.time * 4.5f ) / 2.0f * 0.631f ) + strokeAmount * Mathf.Sin( Time.time * 39.0f ) % 360, 0.0f, 0.0f );
         }
 
         // The blend factor is scaled by deltaTime*100, which gives 0.2 per frame at 100 fps.

@@ -68,7 +68,7 @@ public class Joystick : MonoBehaviour {
                     float angle = Mathf.Atan2( direction.y, direction.x );
                     // Distance is normalised by padR and clamped, so dragging past the pad's edge
                     // still reports full deflection.
-                    float power = Mathf.Clamp( (float) direction.magnitude / padR, 0.0f, 1.0f );
+                    float power = Mathf.Clamp( direction.magnitude / padR, 0.0f, 1.0f );
 
                     Vector3 to = power * Mathf.Cos( angle ) * Vector3.right + power * Mathf.Sin( angle ) * Vector3.up;
 
