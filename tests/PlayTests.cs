@@ -3,8 +3,8 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>One test a job of design.md, each through the built program in its own process.</summary>
-public class JobTests
+/// <summary>One test a flow of play, each through the built program in its own process.</summary>
+public class PlayTests
 {
     [Fact]
     public void Launch_opens_the_rider_change_screen_first_then_the_menu()

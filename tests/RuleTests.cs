@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, run in this process on the engine stand-in, frame by frame.</summary>
+/// <summary>The rules that play rests on, run in this process on the engine stand-in, frame by frame.</summary>
 public class RuleTests
 {
     public RuleTests()
